@@ -1,0 +1,6 @@
+namespace BRASATEC.Application
+{
+    public interface IRollbackManager
+    {
+    }
+}
