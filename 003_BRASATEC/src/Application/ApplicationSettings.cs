@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
-using BRASATEC.Data.HB;
+using BRASATEC.Data;
 
 namespace BRASATEC.Application
 {

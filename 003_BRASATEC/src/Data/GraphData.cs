@@ -1,4 +1,4 @@
-namespace BRASATEC.Data.HB
+namespace BRASATEC.Data
 {
     /// <summary>
     /// What the progress graph shows: the smoothed mean betas, or the current draw's.
