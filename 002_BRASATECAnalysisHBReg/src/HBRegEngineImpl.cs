@@ -9,6 +9,7 @@ using BRASATEC;
 using BRASATEC.Analysis.HB;
 using BRASATEC.Analysis.HBReg.Build;
 using BRASATEC.Data;
+using BRASATEC.Data.HB;
 using BRASATEC.Data.IO;
 
 namespace BRASATEC.Analysis.HBReg
