@@ -10,6 +10,7 @@ using BRASATEC.Analysis.HBReg.Utilities;
 using BRASATEC.Application;
 using BRASATEC.Data.Conjoint;
 using BRASATEC.Data.HB;
+using BRASATEC.Data.HBReg;
 using BRASATEC.Forms.HBReg;
 
 namespace BRASATEC
@@ -133,7 +134,11 @@ namespace BRASATEC
             project.Save();
             Console.WriteLine("Project: {0}", project.GetProjectFileName());
             Console.WriteLine("Variables:");
-            VARIABLE_LISTING
+            List<Variable> variables = project.Parameters.VariableTable.Variables;
+            for (int i = 0; i < variables.Count; i++)
+            {
+                Console.WriteLine("{0,4}  {1}  {2}  {3}", i + 1, variables[i].Label, variables[i].Type, variables[i].Categories.Count);
+            }
             if (project.IsCovariateDataAvailable)
             {
                 Console.WriteLine("Covariates:");
@@ -164,7 +169,8 @@ namespace BRASATEC
                         covariates[n].Include = aiCovariates.Contains(n);
                     }
                     AlphaMatrix alpha = (AlphaMatrix)model.Settings.AlphaMatrixInfo;
-                    ALPHA_ASSIGN
+                    alpha.Covariates = covariates;
+                    alpha.Type = AlphaMatrixType.Covariates;
                     continue;
                 }
                 string[] astrSpec = args[i].Split(':');
@@ -190,7 +196,7 @@ namespace BRASATEC
             int iNumVariables = 0;
             int iNumRespondents = 0;
             long lSize = Build.EstimateBuildSize(project.DataInfo, project.DemographicData, project.TaskListInfo, project.RespondentFilterInfo,
-                model.Settings.AlphaMatrixInfo, project.VariableInfo, model, license, new HBProgressAdapter(new ConsoleProgress()),
+                model.Settings.AlphaMatrixInfo, project.VariableInfo, model, license, null,
                 ref iNumVariables, ref iNumRespondents);
             Console.WriteLine("Respondents: {0}  Parameters: {1}  Build size: {2} bytes", iNumRespondents, iNumVariables, lSize);
 
