@@ -1,0 +1,9 @@
+namespace BRASATEC.Data.HB
+{
+    public enum CovariateType
+    {
+        Continuous,
+        Categorical,
+        Discrete = Categorical
+    }
+}

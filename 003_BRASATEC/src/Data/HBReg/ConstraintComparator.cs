@@ -1,0 +1,8 @@
+namespace BRASATEC.Data.HBReg
+{
+    public enum ConstraintComparator
+    {
+        GreaterThan,
+        LessThan
+    }
+}

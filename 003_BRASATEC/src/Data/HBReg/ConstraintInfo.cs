@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using BRASATEC.Application;
+
+namespace BRASATEC.Data.HBReg
+{
+    /// <summary>
+    /// A model's constraints and whether they are applied.
+    /// </summary>
+    public class ConstraintInfo : IConstraintInfo, ISupportDirtyEvents
+    {
+        private bool bEnabled = false;
+        private Constraint[] aConstraints = new Constraint[0];
+
+        [XmlIgnore]
+        public IEnumerable<Constraint> Constraints
+        {
+            get
+            {
+                return aConstraints;
+            }
+        }
+
+        [XmlElement("Constraint")]
+        public Constraint[] XmlConstraints
+        {
+            get
+            {
+                return aConstraints;
+            }
+            set
+            {
+                if (value != aConstraints)
+                {
+                    // XML reading hands null for an empty list.
+                    aConstraints = value ?? new Constraint[0];
+                    SetDirty();
+                }
+            }
+        }
+
+        #region IConstraintInfo Members
+
+        public bool Enabled
+        {
+            get
+            {
+                return bEnabled;
+            }
+            set
+            {
+                if (value != bEnabled)
+                {
+                    bEnabled = value;
+                    SetDirty();
+                }
+            }
+        }
+
+        public int ConstraintCount
+        {
+            get
+            {
+                return aConstraints.Length;
+            }
+        }
+
+        public Constraint GetConstraint(int idx)
+        {
+            return aConstraints[idx];
+        }
+
+        #endregion
+
+        #region ISupportDirtyEvents Members
+
+        public event DirtyEventHandler DirtyChanged;
+
+        private bool bIsDirty = false;
+        [XmlIgnore]
+        public bool IsDirty { get { return bIsDirty; } }
+        public void SetDirty()
+        {
+            bIsDirty = true;
+            if (DirtyChanged != null)
+                DirtyChanged(this, DirtyEventArgs.Dirty);
+        }
+        public void ClearDirty()
+        {
+            bIsDirty = false;
+            if (DirtyChanged != null)
+                DirtyChanged(this, DirtyEventArgs.NotDirty);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace BRASATEC.Data.HBReg
+{
+    public enum ConstraintType
+    {
+        PartWorth,
+        LinearZero,
+        TwoLinears
+    }
+}
