@@ -1,0 +1,7 @@
+namespace BRASATEC.Data.HBReg
+{
+    public interface IData
+    {
+        IDataFile OpenDataFile();
+    }
+}
