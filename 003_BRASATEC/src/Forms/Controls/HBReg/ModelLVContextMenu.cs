@@ -1,15 +1,11 @@
 using System.Windows.Forms;
 using BRASATEC.Data;
 using BRASATEC.Data.HBReg;
-using BRASATEC.Data.DataSource;
 using BRASATEC.Application;
-using BRASATEC.Forms.Utility;
 using BRASATEC.Analysis.HBReg.Project;
 using BRASATEC.Analysis.HBReg.Build;
-using BRASATEC.Analysis.HBReg.Engine;
 using BRASATEC.Analysis.HBReg.Utilities;
 using BRASATEC.Data.HB;
-using BRASATEC.Forms.Utility.Reports;
 
 namespace BRASATEC.Forms.Controls.HBReg
 {
