@@ -13,7 +13,7 @@ namespace BRASATEC.Data
     /// The demographics file: CSV in the settings' culture, a header row of labels, the respondent
     /// ID in the first column and one row per respondent.
     /// </summary>
-    public class DemographicData : IDemographicData, ISupportDirtyEvents, ISupportErrorQueries
+    public class DemographicData : DirtyEventSource, IDemographicData, ISupportErrorQueries
     {
         public string DemographicsFile { get; set; }
 
@@ -108,28 +108,6 @@ namespace BRASATEC.Data
                 dicRespondents = null;
                 SetDirty();
             }
-        }
-
-        #endregion
-
-        #region ISupportDirtyEvents Members
-
-        public event DirtyEventHandler DirtyChanged;
-
-        private bool bIsDirty = false;
-        [XmlIgnore]
-        public bool IsDirty { get { return bIsDirty; } }
-        public void SetDirty()
-        {
-            bIsDirty = true;
-            if (DirtyChanged != null)
-                DirtyChanged(this, DirtyEventArgs.Dirty);
-        }
-        public void ClearDirty()
-        {
-            bIsDirty = false;
-            if (DirtyChanged != null)
-                DirtyChanged(this, DirtyEventArgs.NotDirty);
         }
 
         #endregion

@@ -7,7 +7,7 @@ using BRASATEC.Application;
 
 namespace BRASATEC.Data
 {
-    public class RespondentFilterInfo : IRespondentFilterInfo, ISupportDirtyEvents, ISupportErrorQueries
+    public class RespondentFilterInfo : DirtyEventSource, IRespondentFilterInfo, ISupportErrorQueries
     {
         /// <summary>
         /// A respondent passes when its value of the 1-based demographic Variable is one of Values.
@@ -59,28 +59,6 @@ namespace BRASATEC.Data
                 }
             }
             return sb.ToString();
-        }
-
-        #endregion
-
-        #region ISupportDirtyEvents Members
-
-        public event DirtyEventHandler DirtyChanged;
-
-        private bool bIsDirty = false;
-        [XmlIgnore]
-        public bool IsDirty { get { return bIsDirty; } }
-        public void SetDirty()
-        {
-            bIsDirty = true;
-            if (DirtyChanged != null)
-                DirtyChanged(this, DirtyEventArgs.Dirty);
-        }
-        public void ClearDirty()
-        {
-            bIsDirty = false;
-            if (DirtyChanged != null)
-                DirtyChanged(this, DirtyEventArgs.NotDirty);
         }
 
         #endregion

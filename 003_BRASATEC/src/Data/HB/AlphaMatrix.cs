@@ -9,7 +9,7 @@ namespace BRASATEC.Data.HB
     /// The upper-level model: an intercept only, the intercept with covariates from the demographic
     /// data, or a custom prior for alpha.
     /// </summary>
-    public class AlphaMatrix : IAlphaMatrixInfo, ISupportDirtyEvents, ISupportErrorQueries
+    public class AlphaMatrix : DirtyEventSource, IAlphaMatrixInfo, ISupportErrorQueries
     {
         private AlphaMatrixType eType = AlphaMatrixType.None;
         private CovariateVariableInfo[] aCovariates = new CovariateVariableInfo[0];
@@ -105,28 +105,6 @@ namespace BRASATEC.Data.HB
             {
                 return MatrixConversion.ToRectangular(XmlCustomPriorAlphaVariances);
             }
-        }
-
-        #endregion
-
-        #region ISupportDirtyEvents Members
-
-        public event DirtyEventHandler DirtyChanged;
-
-        private bool bIsDirty = false;
-        [XmlIgnore]
-        public bool IsDirty { get { return bIsDirty; } }
-        public void SetDirty()
-        {
-            bIsDirty = true;
-            if (DirtyChanged != null)
-                DirtyChanged(this, DirtyEventArgs.Dirty);
-        }
-        public void ClearDirty()
-        {
-            bIsDirty = false;
-            if (DirtyChanged != null)
-                DirtyChanged(this, DirtyEventArgs.NotDirty);
         }
 
         #endregion

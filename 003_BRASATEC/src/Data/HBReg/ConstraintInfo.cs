@@ -7,7 +7,7 @@ namespace BRASATEC.Data.HBReg
     /// <summary>
     /// A model's constraints and whether they are applied.
     /// </summary>
-    public class ConstraintInfo : IConstraintInfo, ISupportDirtyEvents
+    public class ConstraintInfo : DirtyEventSource, IConstraintInfo
     {
         private bool bEnabled = false;
         private Constraint[] aConstraints = new Constraint[0];
@@ -68,28 +68,6 @@ namespace BRASATEC.Data.HBReg
         public Constraint GetConstraint(int idx)
         {
             return aConstraints[idx];
-        }
-
-        #endregion
-
-        #region ISupportDirtyEvents Members
-
-        public event DirtyEventHandler DirtyChanged;
-
-        private bool bIsDirty = false;
-        [XmlIgnore]
-        public bool IsDirty { get { return bIsDirty; } }
-        public void SetDirty()
-        {
-            bIsDirty = true;
-            if (DirtyChanged != null)
-                DirtyChanged(this, DirtyEventArgs.Dirty);
-        }
-        public void ClearDirty()
-        {
-            bIsDirty = false;
-            if (DirtyChanged != null)
-                DirtyChanged(this, DirtyEventArgs.NotDirty);
         }
 
         #endregion

@@ -14,7 +14,7 @@ namespace BRASATEC.Data.HBReg
     /// The data file: CSV in the settings' culture, an optional header row, the respondent ID in
     /// the first column and one row per task, a respondent's rows standing together.
     /// </summary>
-    public class HBRegData : IData, ITaskListInfo, ISupportDirtyEvents, ISupportErrorQueries
+    public class HBRegData : DirtyEventSource, IData, ITaskListInfo, ISupportErrorQueries
     {
         /// <summary>
         /// Reads a data file one respondent at a time; Convert.DataFile reads through it too.
@@ -137,28 +137,6 @@ namespace BRASATEC.Data.HBReg
                 sb.AppendLine("{0}: {1}", bInclude ? "Included" : "Excluded", astrLabels.Length > 0 ? string.Join(", ", astrLabels) : "none");
             }
             return sb.ToString();
-        }
-
-        #endregion
-
-        #region ISupportDirtyEvents Members
-
-        public event DirtyEventHandler DirtyChanged;
-
-        private bool bIsDirty = false;
-        [XmlIgnore]
-        public bool IsDirty { get { return bIsDirty; } }
-        public void SetDirty()
-        {
-            bIsDirty = true;
-            if (DirtyChanged != null)
-                DirtyChanged(this, DirtyEventArgs.Dirty);
-        }
-        public void ClearDirty()
-        {
-            bIsDirty = false;
-            if (DirtyChanged != null)
-                DirtyChanged(this, DirtyEventArgs.NotDirty);
         }
 
         #endregion

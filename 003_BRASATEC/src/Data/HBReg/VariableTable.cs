@@ -9,7 +9,7 @@ namespace BRASATEC.Data.HBReg
     /// <summary>
     /// The data file's variables, one per column.
     /// </summary>
-    public class VariableTable : IVariableInfo, ISupportDirtyEvents, ISupportErrorQueries
+    public class VariableTable : DirtyEventSource, IVariableInfo, ISupportErrorQueries
     {
         public List<Variable> Variables = new List<Variable>();
 
@@ -53,28 +53,6 @@ namespace BRASATEC.Data.HBReg
         }
 
         public event VariableTypeChangedHandler VariableTypeChanged;
-
-        #endregion
-
-        #region ISupportDirtyEvents Members
-
-        public event DirtyEventHandler DirtyChanged;
-
-        private bool bIsDirty = false;
-        [XmlIgnore]
-        public bool IsDirty { get { return bIsDirty; } }
-        public void SetDirty()
-        {
-            bIsDirty = true;
-            if (DirtyChanged != null)
-                DirtyChanged(this, DirtyEventArgs.Dirty);
-        }
-        public void ClearDirty()
-        {
-            bIsDirty = false;
-            if (DirtyChanged != null)
-                DirtyChanged(this, DirtyEventArgs.NotDirty);
-        }
 
         #endregion
 
