@@ -1,6 +1,5 @@
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
+using BRASATEC.Application;
 using BRASATEC.Data.HBReg;
 
 namespace BRASATEC.Analysis.HBReg.Utilities
@@ -14,7 +13,7 @@ namespace BRASATEC.Analysis.HBReg.Utilities
         public const string ArchiveExtension = ".zip";
 
         private string strFolder;
-        private HashSet<string> setArchiveLabels = new HashSet<string>();
+        private UniqueLabelManager oArchiveLabels;
 
         public UtilityManager(string strProjectName, string strProjectFolder, IVariableInfo varinfo)
         {
@@ -36,12 +35,7 @@ namespace BRASATEC.Analysis.HBReg.Utilities
         /// </summary>
         public string RequestUniqueArchiveLabel(string strLabel)
         {
-            string strUnique = strLabel;
-            for (int i = 2; setArchiveLabels.Contains(strUnique); i++)
-            {
-                strUnique = string.Format("{0} ({1})", strLabel, i);
-            }
-            return strUnique;
+            return oArchiveLabels.Uniqueify(strLabel, false);
         }
 
         public UtilityArchive CreateArchive(string strLabel)
@@ -55,10 +49,13 @@ namespace BRASATEC.Analysis.HBReg.Utilities
         /// </summary>
         public void UpdateStatus()
         {
-            setArchiveLabels.Clear();
+            oArchiveLabels = new UniqueLabelManager();
             if (Directory.Exists(strFolder))
             {
-                setArchiveLabels.UnionWith(Directory.GetFiles(strFolder, "*" + ArchiveExtension).Select(f => Path.GetFileNameWithoutExtension(f)));
+                foreach (string strFile in Directory.GetFiles(strFolder, "*" + ArchiveExtension))
+                {
+                    oArchiveLabels.Uniqueify(Path.GetFileNameWithoutExtension(strFile), true);
+                }
             }
         }
 
