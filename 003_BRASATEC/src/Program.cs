@@ -205,7 +205,7 @@ namespace BRASATEC
             Console.WriteLine(progress.Statistics);
             if (progress.Result != EstimationResult.Succeeded)
             {
-                Console.Error.WriteLine("The estimation ended: {0}", progress.Result);
+                Console.Error.WriteLine("{0}{1}The estimation ended: {2}", progress.LastMessage, Environment.NewLine, progress.Result);
                 return 1;
             }
             UtilityManager utilities = (UtilityManager)project.UtilityManager;
@@ -231,18 +231,20 @@ namespace BRASATEC
         }
 
         /// <summary>
-        /// Estimation progress on the console: the status every tenth of the run, the statistics
-        /// and the result kept for the end.
+        /// Estimation progress on the console: the status every tenth of the run, the last status,
+        /// the statistics and the result kept for the end.
         /// </summary>
         private class ConsoleProgress : IHBProgress
         {
             private int iLastTenth = -1;
 
+            public string LastMessage { get; private set; }
             public string Statistics { get; private set; }
             public EstimationResult Result { get; private set; }
 
             public void SetStatusMessage(string strMsg, double dFraction)
             {
+                LastMessage = strMsg;
                 int iTenth = (int)(dFraction * 10);
                 if (iTenth != iLastTenth && !string.IsNullOrEmpty(strMsg))
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using BRASATEC.Analysis.HBReg.Project;
 using Xunit;
 
 namespace BRASATEC.Tests
@@ -24,6 +25,24 @@ namespace BRASATEC.Tests
             Assert.Equal(161, File.ReadAllLines(Path.Combine(strFolder, "out.csv")).Length);
             Assert.Equal(0, Program.Main(new[] { "estimate", strProject, "2" }));
             Assert.Single(Directory.GetFiles(Path.Combine(strFolder, "ratings Utilities"), "*.zip"));
+
+            HBRegProject project = (HBRegProject)HBRegProject.OpenProject(strProject, null, null, TestProject.Settings());
+            Model model = (Model)project.ModelManager.GetModel(1, project.VariableInfo, false);
+            model.Settings.UsePriorCovarianceMatrix = true;
+            model.Settings.XmlPriorCovarianceMatrix.Matrix = new[] { new double[] { 1 } };
+            project.Save();
+            TextWriter error = Console.Error;
+            StringWriter captured = new StringWriter();
+            Console.SetError(captured);
+            try
+            {
+                Assert.Equal(1, Program.Main(new[] { "estimate", strProject, "2" }));
+            }
+            finally
+            {
+                Console.SetError(error);
+            }
+            Assert.Contains("Error: Index was outside the bounds of the array." + Environment.NewLine + "The estimation ended: Error", captured.ToString());
 
             Assert.NotEqual(0, Program.Main(new[] { "model", strProject, "2", "3:Allocation" }));
             Assert.NotEqual(0, Program.Main(new[] { "estimate", strProject, "9" }));
