@@ -31,9 +31,10 @@ namespace BRASATEC.Analysis.HBReg.Build
             BRASATEC.Data.HB.IAlphaMatrixInfo alphamatrix, BRASATEC.Data.HBReg.IVariableInfo varinfo, IBuildModelInfoProvider model,
             IProgressMeter progress)
         {
+            Build oBuild = null;
             try
             {
-                Build oBuild = new Build();
+                oBuild = new Build();
                 oBuild.Data = data.OpenDataFile();
                 oBuild.Demographics = demographics;
                 if (demographics.IsDemographicDataAvailable)
@@ -93,6 +94,8 @@ namespace BRASATEC.Analysis.HBReg.Build
             }
             catch (Exception)
             {
+                // The data file opened above is closed before the error is passed on.
+                if (oBuild != null) oBuild.Dispose();
                 throw;
             }
         }

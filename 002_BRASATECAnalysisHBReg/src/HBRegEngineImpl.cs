@@ -405,12 +405,8 @@ namespace BRASATEC.Analysis.HBReg
                     {
                         for (int j = 0; j < Provider.VariableCount; j++)
                         {
-                            for (int k = j; k < Provider.VariableCount; k++)
-                            {
-                                // This sums the upper triangle of row j of Lambda, including the
-                                // diagonal, into the total for variable j.
-                                adTotalLambda[j] += mtrxLambda[j][k];
-                            }
+                            // Only the diagonal, the variance of variable j, is totalled.
+                            adTotalLambda[j] += mtrxLambda[j][j];
                         }
                     }
 

@@ -119,7 +119,12 @@ namespace BRASATEC
 
         private static HBRegProject Open(string strProjectFile, ApplicationSettings settings)
         {
-            return (HBRegProject)HBRegProject.OpenProject(Path.GetFullPath(strProjectFile), new ConsoleStatus(), null, settings);
+            HBRegProject project = (HBRegProject)HBRegProject.OpenProject(Path.GetFullPath(strProjectFile), new ConsoleStatus(), null, settings);
+            if (project == null)
+            {
+                throw new Exception(string.Format("'{0}' is not a project file.", strProjectFile));
+            }
+            return project;
         }
 
         private static IModel GetModel(HBRegProject project, int iDependent)

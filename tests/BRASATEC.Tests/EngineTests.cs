@@ -30,8 +30,11 @@ namespace BRASATEC.Tests
                     }
                 }
             }
-            foreach (string strFile in dicFiles.Values)
+            // Each file is read into the dictionary in place of its path, then deleted.
+            foreach (string strFileKey in dicFiles.Keys.ToList())
             {
+                string strFile = dicFiles[strFileKey];
+                dicFiles[strFileKey] = File.ReadAllText(strFile);
                 File.Delete(strFile);
             }
             return result;
@@ -56,6 +59,13 @@ namespace BRASATEC.Tests
             Assert.Equal(31, lstRows.Count);
             Assert.InRange(Column(lstRows, 2), 1.5, 2.5);
             Assert.InRange(Column(lstRows, 3), 2.5, 3.5);
+
+            // The log's mean variance of each variable is the mean of Lambda's diagonal over the saved draws.
+            double[][] aadLambda = dicFiles["COV"].Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries).Skip(1)
+                .Select(l => l.Split(',').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray()).ToArray();
+            string[] astrLog = dicFiles["LOG"].Split('\n').SkipWhile(l => !l.StartsWith("Variable        Beta  Variance")).Skip(1).Take(2).ToArray();
+            Assert.Equal(aadLambda.Average(r => r[1]), double.Parse(astrLog[0].Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries)[2], CultureInfo.CurrentCulture), 3);
+            Assert.Equal(aadLambda.Average(r => r[3]), double.Parse(astrLog[1].Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries)[2], CultureInfo.CurrentCulture), 3);
         }
 
         [Fact]

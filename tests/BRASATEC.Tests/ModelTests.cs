@@ -56,11 +56,18 @@ namespace BRASATEC.Tests
             project.Save();
             VariableTable table = project.Parameters.VariableTable;
 
+            // An attribute keeps its coding, and a second editable fetch adds no second set of handlers.
             table.SetVariableType(3, VariableType.Attribute);
+            Assert.Equal("2:PartWorth 3:Linear", Specs(model));
+            project.ModelManager.GetModel(1, project.VariableInfo, false);
+            int iDirtyEvents = 0;
+            project.Parameters.ModelManager.DirtyChanged += (sender, e) => iDirtyEvents++;
+            table.SetVariableType(3, VariableType.PriceVariable);
             Assert.Equal("2:PartWorth 3:PriceContinuous", Specs(model));
             Assert.True(project.IsDirty);
+            Assert.Equal(1, iDirtyEvents);
 
-            table.SetVariableType(3, VariableType.PriceVariable);
+            table.SetVariableType(3, VariableType.Attribute);
             Assert.Equal("2:PartWorth 3:Allocation", Specs(model));
 
             table.SetVariableType(2, VariableType.IgnoredAttribute);

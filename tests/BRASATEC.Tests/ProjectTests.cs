@@ -64,6 +64,9 @@ namespace BRASATEC.Tests
             model.Settings.XmlPriorCovarianceMatrix.Matrix = new[] { new double[] { 2, 1 }, new double[] { 1, 3 } };
 
             string strFile = Path.Combine(project.GetProjectPath(), "sub", "copy.hbreg");
+            // A write that fails leaves the paths absolute in memory.
+            Assert.Throws<DirectoryNotFoundException>(() => project.SaveAs(strFile));
+            Assert.Equal(strData, project.Parameters.HBRegData.DataFile);
             Directory.CreateDirectory(Path.GetDirectoryName(strFile));
             Assert.False(project.SaveAs(strFile));
             Assert.Equal(strData, project.Parameters.HBRegData.DataFile);

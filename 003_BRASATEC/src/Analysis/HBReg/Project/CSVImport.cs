@@ -75,17 +75,19 @@ namespace BRASATEC.Analysis.HBReg.Project
                 {
                     throw new Exception("The data file is invalid.");
                 }
-
-                // End is skipped when an exception occurs, so the status display is left open on
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+            finally
+            {
+                // End also runs when an exception occurs, so the status display is closed on
                 // failure.
                 if (IStatus != null)
                 {
                     IStatus.End();
                 }
-            }
-            catch (Exception)
-            {
-                throw;
             }
 
             return csvSettings;

@@ -29,8 +29,7 @@ namespace BRASATEC.Analysis.HBReg.Project
                 doc.Load(this.strProjectFile);
 
                 // Only a document whose last node is named after the parameters type gets its
-                // values read. Any other file still returns true, leaves Parameters unset, and
-                // stays dirty.
+                // values read. Any other file returns false and leaves Parameters unset.
                 if( doc.LastChild.Name == typeof(HBRegProjectParams_v1_0_0).Name )
                 {
                     // Loaded with copy incase load fails.
@@ -57,7 +56,7 @@ namespace BRASATEC.Analysis.HBReg.Project
                 throw; // Rethrow.  Callers will need to know something went wrong.
             }
 
-            return true;
+            return Parameters != null;
         }
 
         private string strProjectFile = string.Empty;
@@ -128,14 +127,19 @@ namespace BRASATEC.Analysis.HBReg.Project
                     Parameters.DemographicData.DemographicsFile = PathHelpers.ToRelativePath(strProjectFile, Parameters.DemographicData.DemographicsFile);
                 }
 
-                XmlSerializer<HBRegProjectParams_v1_0_0>.WriteToFile(this.strProjectFile, Parameters, "HBRegProject");
-
-                // This restore must run before ClearDirty. If WriteToFile throws, the paths stay
-                // relative in memory and the dirty flags are not cleared.
-                Parameters.HBRegData.DataFile        = strDataABSPath;
-                // When no demographics file was set, this writes string.Empty back. A null value
-                // becomes empty after a save.
-                Parameters.DemographicData.DemographicsFile = strDemoABSPath;
+                try
+                {
+                    XmlSerializer<HBRegProjectParams_v1_0_0>.WriteToFile(this.strProjectFile, Parameters, "HBRegProject");
+                }
+                finally
+                {
+                    // This restore runs before ClearDirty, and also when WriteToFile throws; then
+                    // the dirty flags are not cleared.
+                    Parameters.HBRegData.DataFile        = strDataABSPath;
+                    // When no demographics file was set, this writes string.Empty back. A null value
+                    // becomes empty after a save.
+                    Parameters.DemographicData.DemographicsFile = strDemoABSPath;
+                }
 
                 ClearDirty();
                 bIsMetaDirty = false;
@@ -473,8 +477,8 @@ namespace BRASATEC.Analysis.HBReg.Project
                                                 IApplicationSettings IAppSettings)
         {
             HBRegProject project = new HBRegProject();
-            // Load rethrows on failure, so a bad file surfaces as an exception rather than this
-            // null return.
+            // Load rethrows when the file cannot be read, so only a readable file that is not a
+            // project gives this null return.
             if( !project.Load( strProjectFile, IRequest ) )
             {
                 return null;

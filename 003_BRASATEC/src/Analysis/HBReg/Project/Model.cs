@@ -367,10 +367,10 @@ namespace BRASATEC.Analysis.HBReg.Project
                         }
                     }
                     break;
-                case VariableType.PriceVariable:
+                case VariableType.Attribute:
                     for (int i = 0; i < lstVariables.Count; ++i)
                     {
-                        // For a price variable, a spec coded PriceContinuous is reset to
+                        // For an attribute, a spec coded PriceContinuous is reset to
                         // Allocation.
                         if (lstVariables[i].IndependentVariable == iVariable && lstVariables[i].Coding == AttributeCodingMethod.PriceContinuous)
                         {
@@ -379,10 +379,10 @@ namespace BRASATEC.Analysis.HBReg.Project
                         }
                     }
                     break;
-                case VariableType.Attribute:
+                case VariableType.PriceVariable:
                     for (int i = 0; i < lstVariables.Count; ++i)
                     {
-                        // For an attribute, any spec not already coded PriceContinuous is given
+                        // For a price variable, any spec not already coded PriceContinuous is given
                         // that coding.
                         if (lstVariables[i].IndependentVariable == iVariable && lstVariables[i].Coding != AttributeCodingMethod.PriceContinuous)
                         {

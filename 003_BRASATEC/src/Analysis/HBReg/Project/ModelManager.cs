@@ -29,7 +29,7 @@ namespace BRASATEC.Analysis.HBReg.Project
                     foreach (Model m in value)
                     {
                         // Loaded models have their dirty changes passed up to the manager.
-                        m.DirtyChanged += (sender, e) => { if (e.IsDirty) this.SetDirty(); };
+                        m.DirtyChanged += Model_DirtyChanged;
                         dicModels.Add(m.DependentVariable, m);
                     }
                 }
@@ -73,11 +73,14 @@ namespace BRASATEC.Analysis.HBReg.Project
                     this.SetDirty();
                 }
                 m = dicModels[iVariable];
-                // Handlers are added on every editable fetch, so repeated calls stack duplicate
-                // subscriptions on the model, its settings and varinfo.
-                m.DirtyChanged += (sender, e) => { if (e.IsDirty) this.SetDirty(); };
-                m.Settings.DirtyChanged += (sender, e) => { if (e.IsDirty) this.SetDirty(); };
+                // Each handler is removed before it is added, so repeated editable fetches leave
+                // one subscription on the model, its settings and varinfo.
+                m.DirtyChanged -= Model_DirtyChanged;
+                m.DirtyChanged += Model_DirtyChanged;
+                m.Settings.DirtyChanged -= Model_DirtyChanged;
+                m.Settings.DirtyChanged += Model_DirtyChanged;
                 // Hook up to changes in attribute/variable type
+                varinfo.VariableTypeChanged -= m.VariableTypeChanged;
                 varinfo.VariableTypeChanged += m.VariableTypeChanged;
 
                 return m;
@@ -88,6 +91,11 @@ namespace BRASATEC.Analysis.HBReg.Project
                     throw new Exception("The model could not be found.");
                 return XmlSerializer<Model>.ReadFromString(XmlSerializer<Model>.WriteToString(dicModels[iVariable], ""), "");
             }
+        }
+
+        private void Model_DirtyChanged(object sender, DirtyEventArgs e)
+        {
+            if (e.IsDirty) this.SetDirty();
         }
 
         #region ISupportDirtyEvents Members
