@@ -28,7 +28,7 @@ namespace BRASATEC.Tests
             model.AddVariableSpec(2, AttributeCodingMethod.PartWorth);
             model.AddVariableSpec(3, AttributeCodingMethod.Covariate);
             model.Settings.BurnInIterations = iBurnIn;
-            model.Settings.SavedDrawDount = iDraws;
+            model.Settings.SavedDrawCount = iDraws;
             model.Settings.SkipDraws = 2;
             model.Settings.SkipGraph = 10;
             model.Settings.SkipLog = 50;

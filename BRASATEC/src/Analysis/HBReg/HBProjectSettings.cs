@@ -23,7 +23,7 @@ namespace BRASATEC.Analysis.HBReg
         //Factor by which to skip saved draws to reduce file size.
         IntegerSetting iSkipDraw = new IntegerSetting(10, 1, 1000);
 
-        //Factor by which to skip saved draws to reduce size drawin graphics memory.
+        //Factor by which to skip saved draws to reduce the memory used to draw graphics.
         IntegerSetting iSkipGraph = new IntegerSetting(10, 1, 1000);
 
         //Factor by which to skip saved lines in the log file.
@@ -32,7 +32,7 @@ namespace BRASATEC.Analysis.HBReg
         //Whether to include an intercept.
         BooleanSetting bIncludeConstant = new BooleanSetting(true);
 
-        //The target acceptance rate for determing the parameter rho.
+        //The target acceptance rate for determining the parameter rho.
         DoubleSetting dTargetAcceptance = new DoubleSetting(0.3, 0.01, 0.99);
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace BRASATEC.Analysis.HBReg
         /// </summary>
         IntegerSetting iRandomSeed = new IntegerSetting(1, 0, 10000);
 
-        //Matrix which assigns a relationship betweeen covariates and part-worths.
+        //Matrix which assigns a relationship between covariates and part-worths.
         AlphaMatrix oAlphaMatrix = new AlphaMatrix();
 
         /// <summary>
@@ -122,10 +122,10 @@ namespace BRASATEC.Analysis.HBReg
         }
 
         /// <summary>
-        /// Name kept as declared because IHBProjectSettings and ModelEstimation both refer to it by
-        /// this spelling.
+        /// Stored in project files under the element name SavedDrawDount.
         /// </summary>
-        public int SavedDrawDount
+        [XmlElement("SavedDrawDount")]
+        public int SavedDrawCount
         {
             get
             {
@@ -449,8 +449,7 @@ namespace BRASATEC.Analysis.HBReg
         /// </summary>
         public void SetDirty()
         {
-            bool bCanSet = true;
-            bIsDirty |= bCanSet;
+            bIsDirty = true;
             if (eventDirtyChanged != null)
             {
                 eventDirtyChanged(this, bIsDirty ? DirtyEventArgs.Dirty : DirtyEventArgs.NotDirty);

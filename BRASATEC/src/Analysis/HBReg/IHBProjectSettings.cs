@@ -12,11 +12,7 @@ namespace BRASATEC.Analysis.HBReg
         #region Remote Settings
         int BurnInIterations { get; set; }
         SettingDefaults<int> BurnInIterationsDefaults { get; }
-        /// <summary>
-        /// The name is spelled as it stands. The default for this count is exposed as
-        /// SavedDrawCountDefaults.
-        /// </summary>
-        int SavedDrawDount { get; set; }
+        int SavedDrawCount { get; set; }
         SettingDefaults<int> SavedDrawCountDefaults { get; }
         bool SaveRandomDraws { get; set; }
         bool SaveRandomDrawsDefault { get; }

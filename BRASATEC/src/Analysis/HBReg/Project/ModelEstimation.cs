@@ -278,7 +278,7 @@ namespace BRASATEC.Analysis.HBReg.Project
         {
             get
             {
-                return Model.Settings.SavedDrawDount;
+                return Model.Settings.SavedDrawCount;
             }
         }
 
