@@ -58,7 +58,7 @@ namespace BRASATEC.Analysis.HBReg
         /// </summary>
         public EstimationResult Estimate(IDataProvider provider, IHBProgress progress, ref Dictionary<string, string> dicOutputFiles, ref string strResults)
         {
-            StreamWriter TMPwriterALP = null, TMPwriterCOV = null, TMPwriterLOG = null;
+            StreamWriter writerALP = null, writerCOV = null, writerLOG = null;
             dicOutputFiles.Clear();
 
             Provider = provider;
@@ -134,27 +134,27 @@ namespace BRASATEC.Analysis.HBReg
                     string strLOG = Path.GetTempFileName();
                     dicOutputFiles["LOG"] = strLOG;
 
-                    TMPwriterLOG = new StreamWriter(strLOG, false, Encoding.UTF8);
-                    TMPwriterLOG.WriteLine("HB-Reg Estimation ({0} {1})", DateTime.Now.ToLongDateString(), DateTime.Now.ToLongTimeString());
-                    TMPwriterLOG.WriteLine("=====================================================");
-                    TMPwriterLOG.WriteLine(sbOutput.ToString().Trim());
+                    writerLOG = new StreamWriter(strLOG, false, Encoding.UTF8);
+                    writerLOG.WriteLine("HB-Reg Estimation ({0} {1})", DateTime.Now.ToLongDateString(), DateTime.Now.ToLongTimeString());
+                    writerLOG.WriteLine("=====================================================");
+                    writerLOG.WriteLine(sbOutput.ToString().Trim());
 
                     if (Provider.CustomPriorCovarianceMatrix)
                     {
-                        TMPwriterLOG.WriteLine("Using custom prior-covariance matrix");
+                        writerLOG.WriteLine("Using custom prior-covariance matrix");
                     }
                     else
                     {
-                        TMPwriterLOG.WriteLine("Prior variance                       {0,8:F2}", Provider.PriorVariance);
-                        TMPwriterLOG.WriteLine("Prior degrees of freedom             {0,8}", Provider.PriorDegreesOfFreedom);
+                        writerLOG.WriteLine("Prior variance                       {0,8:F2}", Provider.PriorVariance);
+                        writerLOG.WriteLine("Prior degrees of freedom             {0,8}", Provider.PriorDegreesOfFreedom);
                     }
 
-                    TMPwriterLOG.WriteLine("Random seed                          {0,8}", iSeed);
-                    TMPwriterLOG.WriteLine();
-                    TMPwriterLOG.WriteLine();
+                    writerLOG.WriteLine("Random seed                          {0,8}", iSeed);
+                    writerLOG.WriteLine();
+                    writerLOG.WriteLine();
 
-                    TMPwriterLOG.WriteLine("Iteration        Avg       Heter     Error       Change     Accept     Jump");
-                    TMPwriterLOG.WriteLine("                 Rsq        RMS       RMS        Alpha      Rate       Size");
+                    writerLOG.WriteLine("Iteration        Avg       Heter     Error       Change     Accept     Jump");
+                    writerLOG.WriteLine("                 Rsq        RMS       RMS        Alpha      Rate       Size");
                 }
 
                 if (Provider.PRC)
@@ -187,46 +187,46 @@ namespace BRASATEC.Analysis.HBReg
                     string strALP = Path.GetTempFileName();
                     dicOutputFiles["ALP"] = strALP;
 
-                    TMPwriterALP = new StreamWriter(strALP, false, Encoding.UTF8);
+                    writerALP = new StreamWriter(strALP, false, Encoding.UTF8);
 
                     if (iNumCovariates > 1)
                     {
                         string strListSep = locale.TextInfo.ListSeparator;
 
-                        TMPwriterALP.Write("Iteration");
+                        writerALP.Write("Iteration");
 
                         foreach (string strCovariateLabel in Provider.CovariateLabels)
                         {
                             for (int q = 0; q < Provider.VariableCount; q++)
                             {
-                                TMPwriterALP.Write("{0}{1}", strListSep, strCovariateLabel);
+                                writerALP.Write("{0}{1}", strListSep, strCovariateLabel);
                             }
                         }
 
-                        TMPwriterALP.WriteLine();
+                        writerALP.WriteLine();
 
                         for (int q = 0; q < iNumCovariates; q++)
                         {
                             foreach (string strVariableLabel in Provider.VariableLabels)
                             {
-                                TMPwriterALP.Write("{0}{1}", strListSep, strVariableLabel);
+                                writerALP.Write("{0}{1}", strListSep, strVariableLabel);
                             }
                         }
 
-                        TMPwriterALP.WriteLine();
+                        writerALP.WriteLine();
                     }
                     else
                     {
                         string strListSep = locale.TextInfo.ListSeparator;
 
-                        TMPwriterALP.Write("Iteration");
+                        writerALP.Write("Iteration");
 
                         foreach (String strVariableLabel in Provider.VariableLabels)
                         {
-                            TMPwriterALP.Write("{0}{1}", strListSep, strVariableLabel);
+                            writerALP.Write("{0}{1}", strListSep, strVariableLabel);
                         }
 
-                        TMPwriterALP.WriteLine();
+                        writerALP.WriteLine();
                     }
                 }
 
@@ -235,7 +235,7 @@ namespace BRASATEC.Analysis.HBReg
                     string strCOV = Path.GetTempFileName();
                     dicOutputFiles["COV"] = strCOV;
 
-                    TMPwriterCOV = new StreamWriter(strCOV, false, Encoding.UTF8);
+                    writerCOV = new StreamWriter(strCOV, false, Encoding.UTF8);
 
                     List<string> lstVariableLabels = new List<string>();
                     lstVariableLabels.Add("Iteration");
@@ -254,7 +254,7 @@ namespace BRASATEC.Analysis.HBReg
                         }
                     }
 
-                    TMPwriterCOV.WriteLine(CSVFile.FormatLine(lstVariableLabels, locale, true));
+                    writerCOV.WriteLine(CSVFile.FormatLine(lstVariableLabels, locale, true));
                 }
 
                 // Totals of lambda values
@@ -281,7 +281,7 @@ namespace BRASATEC.Analysis.HBReg
 
                 for (; i <= iTotalIterations; i++)
                 {
-                    // Time to start start saving the random draws now?
+                    // Time to start saving the random draws now?
                     bSave |= i > provider.BurnInIterations;
 
                     // Is this a draw to skip or should it be saved?
@@ -289,7 +289,7 @@ namespace BRASATEC.Analysis.HBReg
 
                     // This is a copy taken before the update, used to measure how much theta moves
                     // in this iteration.
-                    double[][] adOldTheta = mtrxTheta.Copy();
+                    double[][] mtrxOldTheta = mtrxTheta.Copy();
 
                     // The order matters. The beta step uses the previous Lambda and theta, Lambda
                     // uses the new betas with the old theta, theta uses the new Lambda, and sigma
@@ -309,34 +309,34 @@ namespace BRASATEC.Analysis.HBReg
                     ComputeSigma();
 
                     // ALP rows are written during burn-in as well, on every thinned iteration.
-                    if (bSaveDraw && TMPwriterALP != null)
+                    if (bSaveDraw && writerALP != null)
                     {
-                        TMPwriterALP.Write(i);
+                        writerALP.Write(i);
 
                         for (int j = 0; j < iNumCovariates; j++)
                         {
                             for (int k = 0; k < Provider.VariableCount; k++)
                             {
-                                TMPwriterALP.Write("{0}{1}", locale.TextInfo.ListSeparator, mtrxTheta[j][k].ToString(locale));
+                                writerALP.Write("{0}{1}", locale.TextInfo.ListSeparator, mtrxTheta[j][k].ToString(locale));
                             }
                         }
 
-                        TMPwriterALP.WriteLine();
+                        writerALP.WriteLine();
                     }
 
-                    if (bSave & bSaveDraw && TMPwriterCOV != null)
+                    if (bSave & bSaveDraw && writerCOV != null)
                     {
-                        TMPwriterCOV.Write("{0}", i);
+                        writerCOV.Write("{0}", i);
 
                         for (int j = 0; j < Provider.VariableCount; j++)
                         {
                             for (int k = j; k < Provider.VariableCount; k++)
                             {
-                                TMPwriterCOV.Write("{0}{1}", locale.TextInfo.ListSeparator, mtrxLambda[j][k].ToString(locale));
+                                writerCOV.Write("{0}{1}", locale.TextInfo.ListSeparator, mtrxLambda[j][k].ToString(locale));
                             }
                         }
 
-                        TMPwriterCOV.WriteLine();
+                        writerCOV.WriteLine();
                     }
 
                     // Compute absolute change in theta estimate
@@ -346,7 +346,7 @@ namespace BRASATEC.Analysis.HBReg
                     {
                         for (int k = 0; k < Provider.VariableCount; k++)
                         {
-                            double dChange = mtrxTheta[j][k] - adOldTheta[j][k];
+                            double dChange = mtrxTheta[j][k] - mtrxOldTheta[j][k];
                             dChangeRMS += dChange * dChange;
                         }
                     }
@@ -432,8 +432,6 @@ namespace BRASATEC.Analysis.HBReg
                                 double dIterationsPerSec = i / tsElapsed.TotalSeconds;
                                 // The remaining time assumes the average rate so far holds. For
                                 // example, 200 done in 10 s with 1800 to go gives 90 s.
-                                int iTimeRemaining = Convert.ToInt32((iTotalIterations - i) / dIterationsPerSec);
-
                                 sbResults.AppendLine();
                                 sbResults.AppendLine("Iterations/Sec                       {0,8:F2}", dIterationsPerSec);
                                 sbResults.AppendLine("Time Elapsed              {0,19:g}", tsElapsed.ToHourlyTimeString());
@@ -463,7 +461,7 @@ namespace BRASATEC.Analysis.HBReg
                                     }
                                     else
                                     {
-                                        // Perform weighed averages of values for smooth curves
+                                        // Perform weighted averages of values for smooth curves
                                         for (int j = 0; j < Provider.VariableCount; j++)
                                         {
                                             // The default graph mode smooths each variable's mean
@@ -490,9 +488,9 @@ namespace BRASATEC.Analysis.HBReg
                     }
 
                     // Log output
-                    if (TMPwriterLOG != null && i > 0 && i % provider.SkipPrinting == 0)
+                    if (writerLOG != null && i > 0 && i % provider.SkipPrinting == 0)
                     {
-                        TMPwriterLOG.WriteLine("{0,10} {1,10:F3} {2,10:F3} {3,10:F3} {4,10:F3} {5,10:F3} {6,10:F3}", i, dMeanRSq, Math.Sqrt(dMeanLambda), dErrorSD, dChangeRMS, dAcceptanceRateAverage, dJumpSizeAverage);
+                        writerLOG.WriteLine("{0,10} {1,10:F3} {2,10:F3} {3,10:F3} {4,10:F3} {5,10:F3} {6,10:F3}", i, dMeanRSq, Math.Sqrt(dMeanLambda), dErrorSD, dChangeRMS, dAcceptanceRateAverage, dJumpSizeAverage);
                     }
 
                     if (bSave & bSaveDraw)
@@ -554,12 +552,12 @@ namespace BRASATEC.Analysis.HBReg
                         WritePointEstimatesFile(strCSV, progress);
                     }
 
-                    if (TMPwriterLOG != null)
+                    if (writerLOG != null)
                     {
-                        TMPwriterLOG.WriteLine();
-                        TMPwriterLOG.WriteLine();
-                        TMPwriterLOG.WriteLine("Summary of Analysis");
-                        TMPwriterLOG.WriteLine();
+                        writerLOG.WriteLine();
+                        writerLOG.WriteLine();
+                        writerLOG.WriteLine("Summary of Analysis");
+                        writerLOG.WriteLine();
 
                         if (Provider.SaveRandomDraws)
                         {
@@ -575,7 +573,7 @@ namespace BRASATEC.Analysis.HBReg
                             double[] adSumBeta2 = new double[Provider.VariableCount];
                             double[] adSumBeta = new double[Provider.VariableCount];
                             double[] adSumBetaAcross = new double[Provider.VariableCount];
-                            double[] adBetaDeltas = new double[Provider.VariableCount];
+                            double[] adBeta = new double[Provider.VariableCount];
 
                             // Compute variability of estimates
                             for (int iCase = 0; iCase < Provider.RespondentCount; iCase++)
@@ -584,15 +582,15 @@ namespace BRASATEC.Analysis.HBReg
 
                                 for (int j = 0; j < Provider.SavedDrawCount; j++)
                                 {
-                                    double dNextRandomNumber = 0;
+                                    double dR2 = 0;
 
-                                    CumulativeDraws.Get(iCase, j, ref dNextRandomNumber, ref adBetaDeltas);
+                                    CumulativeDraws.Get(iCase, j, ref dR2, ref adBeta);
 
                                     for (int k = 0; k < Provider.VariableCount; k++)
                                     {
-                                        adSumBetaAcross[k] += adBetaDeltas[k];
-                                        adSumBeta[k] += adBetaDeltas[k];
-                                        adSumBeta2[k] += adBetaDeltas[k] * adBetaDeltas[k];
+                                        adSumBetaAcross[k] += adBeta[k];
+                                        adSumBeta[k] += adBeta[k];
+                                        adSumBeta2[k] += adBeta[k] * adBeta[k];
                                     }
                                 }
 
@@ -605,9 +603,9 @@ namespace BRASATEC.Analysis.HBReg
                                 }
                             }
 
-                            TMPwriterLOG.WriteLine("             Mean of   Mean of   t Ratio   Mean Sq   Mean Sq   F Ratio");
-                            TMPwriterLOG.WriteLine("Variable        Beta  Variance  for Mean   Between    Within   Hetero-");
-                            TMPwriterLOG.WriteLine("               Draws     Draws  of Betas     Cases     Cases   geneity");
+                            writerLOG.WriteLine("             Mean of   Mean of   t Ratio   Mean Sq   Mean Sq   F Ratio");
+                            writerLOG.WriteLine("Variable        Beta  Variance  for Mean   Between    Within   Hetero-");
+                            writerLOG.WriteLine("               Draws     Draws  of Betas     Cases     Cases   geneity");
 
                             for (int iVariable = 0; iVariable < Provider.VariableCount; iVariable++)
                             {
@@ -622,7 +620,7 @@ namespace BRASATEC.Analysis.HBReg
                                 double dMeanSqWithin = (adSumBeta2[iVariable] - adSumVariance[iVariable]) / (Provider.RespondentCount * (Provider.SavedDrawCount - 1));
                                 double dMeanBeta = adSumBeta[iVariable] / (Provider.RespondentCount * Provider.SavedDrawCount);
 
-                                TMPwriterLOG.WriteLine("{0,5}     {1,10:F3}{2,10:F3}{3,10:F3}{4,10:F3}{5,10:F3}{6,10:F2}",
+                                writerLOG.WriteLine("{0,5}     {1,10:F3}{2,10:F3}{3,10:F3}{4,10:F3}{5,10:F3}{6,10:F2}",
                                                        iVariable + 1, dMeanBeta, adTotalLambda[iVariable], dMeanBeta / Math.Sqrt(adTotalLambda[iVariable] / (Provider.RespondentCount - 1)),
                                                        dMeanSqBetween, dMeanSqWithin, dMeanSqBetween / dMeanSqWithin);
                             }
@@ -641,9 +639,9 @@ namespace BRASATEC.Analysis.HBReg
                             {
                                 double dR2 = 0;
                                 double[] adBetas = new double[Provider.VariableCount];
-                                double[] dStdDevs = new double[Provider.VariableCount];  // ignored          
+                                double[] adSecondMoment = new double[Provider.VariableCount];  // ignored          
 
-                                CumulativeBetas.GetAverage(iCase, ref dR2, ref adBetas, ref dStdDevs);
+                                CumulativeBetas.GetAverage(iCase, ref dR2, ref adBetas, ref adSecondMoment);
 
                                 for (int j = 0; j < Provider.VariableCount; j++)
                                 {
@@ -656,31 +654,31 @@ namespace BRASATEC.Analysis.HBReg
                                 adSumBeta[iVariable] /= Provider.RespondentCount;
                             }
 
-                            TMPwriterLOG.WriteLine("             Mean of   Mean of");
-                            TMPwriterLOG.WriteLine("Variable        Beta  Variance");
+                            writerLOG.WriteLine("             Mean of   Mean of");
+                            writerLOG.WriteLine("Variable        Beta  Variance");
 
                             for (int iVariable = 0; iVariable < Provider.VariableCount; iVariable++)
                             {
-                                TMPwriterLOG.WriteLine("{0,5}     {1,10:F3}{2,10:F3}", iVariable + 1, adSumBeta[iVariable], adTotalLambda[iVariable]);
+                                writerLOG.WriteLine("{0,5}     {1,10:F3}{2,10:F3}", iVariable + 1, adSumBeta[iVariable], adTotalLambda[iVariable]);
                             }
                         }
 
                         // The t-ratio summary is written only when the log is on.
                         double[] adTRatios = ComputeCaseTRatios(progress);
 
-                        TMPwriterLOG.WriteLine();
-                        TMPwriterLOG.WriteLine("Variable      % of respondents with t-ratio for beta absolute value > 1.96");
+                        writerLOG.WriteLine();
+                        writerLOG.WriteLine("Variable      % of respondents with t-ratio for beta absolute value > 1.96");
 
                         for (int j = 0; j < Provider.VariableCount; j++)
                         {
-                            TMPwriterLOG.WriteLine("{0,4}      {1,8:F1}", j + 1, adTRatios[j] * 100);
+                            writerLOG.WriteLine("{0,4}      {1,8:F1}", j + 1, adTRatios[j] * 100);
                         }
                     }
                 }
 
-                if (i > 0 && TMPwriterLOG != null)
+                if (i > 0 && writerLOG != null)
                 {
-                    TMPwriterLOG.WriteLine();
+                    writerLOG.WriteLine();
 
                     TimeSpan tsElapsed = DateTime.Now - dtStart;
 
@@ -689,11 +687,11 @@ namespace BRASATEC.Analysis.HBReg
                         // After a normal finish, the loop variable has gone one past the last
                         // iteration, so 1 is subtracted. After a cancel it has not, so nothing is
                         // subtracted.
-                        TMPwriterLOG.WriteLine("This session did {0} iterations in {1} hours, {2} minutes.", i - (status == EstimationResult.Okay ? 1 : 0), Math.Floor(tsElapsed.TotalHours), tsElapsed.Minutes);
+                        writerLOG.WriteLine("This session did {0} iterations in {1} hours, {2} minutes.", i - (status == EstimationResult.Okay ? 1 : 0), Math.Floor(tsElapsed.TotalHours), tsElapsed.Minutes);
                     }
                     else
                     {
-                        TMPwriterLOG.WriteLine("This session did {0} iterations in {1} minutes, {2} seconds.", i - (status == EstimationResult.Okay ? 1 : 0), tsElapsed.Minutes, tsElapsed.Seconds);
+                        writerLOG.WriteLine("This session did {0} iterations in {1} minutes, {2} seconds.", i - (status == EstimationResult.Okay ? 1 : 0), tsElapsed.Minutes, tsElapsed.Seconds);
                     }
                 }
 
@@ -724,19 +722,19 @@ namespace BRASATEC.Analysis.HBReg
             }
             finally
             {
-                if (TMPwriterALP != null)
+                if (writerALP != null)
                 {
-                    TMPwriterALP.Close();
+                    writerALP.Close();
                 }
 
-                if (TMPwriterCOV != null)
+                if (writerCOV != null)
                 {
-                    TMPwriterCOV.Close();
+                    writerCOV.Close();
                 }
 
-                if (TMPwriterLOG != null)
+                if (writerLOG != null)
                 {
-                    TMPwriterLOG.Close();
+                    writerLOG.Close();
                 }
             }
 
@@ -871,14 +869,14 @@ namespace BRASATEC.Analysis.HBReg
         /// </summary>
         private void InitializeTheta()
         {
-            double[][] mtrxIdentity = iVariablesByCovariates.AllocateMatrix<double>();
+            double[][] mtrxPriorThetaVariances = iVariablesByCovariates.AllocateMatrix<double>();
 
             for (int iDiagonal = 0; iDiagonal < iVariablesByCovariates; iDiagonal++)
             {
-                mtrxIdentity[iDiagonal][iDiagonal] = 100;
+                mtrxPriorThetaVariances[iDiagonal][iDiagonal] = 100;
             }
 
-            mtrxPriorThetaVariancesInverse = mtrxIdentity.Inverse();
+            mtrxPriorThetaVariancesInverse = mtrxPriorThetaVariances.Inverse();
             mtrxZpZ = iNumCovariates.AllocateMatrix<double>();
             adZTheta = new double[Provider.VariableCount];
             mtrxTheta = iNumCovariates.AllocateMatrix<double>(Provider.VariableCount);
@@ -1410,7 +1408,7 @@ namespace BRASATEC.Analysis.HBReg
                 {
                     int iType1 = Provider.Constraints[j][0];
                     int iType2 = Provider.Constraints[j][1];
-                    int iIndex, iFirstInGroup, iEnd;
+                    int iFirstInGroup;
                     double dAdj;
 
                     if (iType1 < 0)
@@ -1486,14 +1484,12 @@ namespace BRASATEC.Analysis.HBReg
                                     if (adConstrainedUtilities[iType1] < adConstrainedUtilities[iType2])
                                     {
                                         bValueChanged = true;
-                                        iIndex = iType1;
-                                        iEnd = iType2;
 
                                         // Both values are moved to their midpoint and then split
                                         // by the margin, so that iType1 ends up just above iType2.
-                                        double dTemp = (adConstrainedUtilities[iIndex] + adConstrainedUtilities[iEnd]) / 2;
-                                        adConstrainedUtilities[iIndex] = dTemp + type1VsMaxMinAdj;
-                                        adConstrainedUtilities[iEnd] = dTemp - type1VsMaxMinAdj;
+                                        double dTemp = (adConstrainedUtilities[iType1] + adConstrainedUtilities[iType2]) / 2;
+                                        adConstrainedUtilities[iType1] = dTemp + type1VsMaxMinAdj;
+                                        adConstrainedUtilities[iType2] = dTemp - type1VsMaxMinAdj;
                                     }
                                 }
                 }
@@ -1558,16 +1554,16 @@ namespace BRASATEC.Analysis.HBReg
                     adMean.InitializeZero();
                     adVariance.InitializeZero();
 
-                    double[] adDeltaBetas = new double[Provider.VariableCount];
+                    double[] adBeta = new double[Provider.VariableCount];
 
                     for (int j = 0; j < Provider.SavedDrawCount; j++)
                     {
-                        CumulativeDraws.Get(i, j, ref dR2, ref adDeltaBetas);
+                        CumulativeDraws.Get(i, j, ref dR2, ref adBeta);
 
                         for (int k = 0; k < Provider.VariableCount; k++)
                         {
-                            adMean[k] += adDeltaBetas[k];
-                            adVariance[k] += adDeltaBetas[k] * adDeltaBetas[k];
+                            adMean[k] += adBeta[k];
+                            adVariance[k] += adBeta[k] * adBeta[k];
                         }
                     }
 
@@ -1615,14 +1611,14 @@ namespace BRASATEC.Analysis.HBReg
             using (StreamWriter writerDRA = new StreamWriter(strFile, false, Encoding.UTF8))
             {
                 // The headers
-                List<string> row1 = new List<string>();
+                List<string> header = new List<string>();
 
-                row1.AddRange(new string[] { "Case", "Draw", "R-Squared" });
-                row1.AddRange(Provider.VariableLabels);
+                header.AddRange(new string[] { "Case", "Draw", "R-Squared" });
+                header.AddRange(Provider.VariableLabels);
 
-                writerDRA.WriteLine(CSVFile.FormatLine(row1, locale, true));
+                writerDRA.WriteLine(CSVFile.FormatLine(header, locale, true));
 
-                double dResponse = 0;
+                double dR2 = 0;
                 double[] adBeta = new double[Provider.VariableCount];
 
                 for (int i = 0; i < Provider.RespondentCount; i++)
@@ -1635,10 +1631,10 @@ namespace BRASATEC.Analysis.HBReg
                     // Output all draws for this respondent
                     for (int k = 0; k < Provider.SavedDrawCount; k++)
                     {
-                        CumulativeDraws.Get(i, k, ref dResponse, ref adBeta);
+                        CumulativeDraws.Get(i, k, ref dR2, ref adBeta);
 
                         List<string> row = new List<string>();
-                        row.AddRange(new string[] { Provider.GetRespondentID(i), (k + 1).ToString(), dResponse.ToString(locale) });
+                        row.AddRange(new string[] { Provider.GetRespondentID(i), (k + 1).ToString(), dR2.ToString(locale) });
                         row.AddRange(adBeta.Select(b => b.ToString(locale)));
 
                         writerDRA.WriteLine(CSVFile.FormatLine(row, locale, true));
@@ -1656,17 +1652,17 @@ namespace BRASATEC.Analysis.HBReg
             using (StreamWriter writerCSV = new StreamWriter(strFile, false, Encoding.UTF8))
             {
                 // The headers
-                List<string> row1 = new List<string>();
+                List<string> header = new List<string>();
 
-                row1.AddRange(new string[] { "Case", "R-Squared" });
-                row1.AddRange(Provider.VariableLabels);
+                header.AddRange(new string[] { "Case", "R-Squared" });
+                header.AddRange(Provider.VariableLabels);
 
-                writerCSV.WriteLine(CSVFile.FormatLine(row1, locale, true));
+                writerCSV.WriteLine(CSVFile.FormatLine(header, locale, true));
 
                 if (Provider.SaveRandomDraws)
                 {
                     double[] adSumEstimates = new double[Provider.VariableCount];
-                    double[] adBetaDeltas = new double[Provider.VariableCount];
+                    double[] adBeta = new double[Provider.VariableCount];
 
                     for (int i = 0; i < Provider.RespondentCount; i++)
                     {
@@ -1675,25 +1671,25 @@ namespace BRASATEC.Analysis.HBReg
                             progress.SetStatusMessage(string.Format("Writing case ({0}/{1})...", i + 1, Provider.RespondentCount), (i + 1.0) / Provider.RespondentCount);
                         }
 
-                        double dSumResponse = 0;
+                        double dSumR2 = 0;
                         adSumEstimates.InitializeZero();
 
                         for (int j = 0; j < Provider.SavedDrawCount; j++)
                         {
-                            double dNextRandomNumber = 0;
+                            double dR2 = 0;
 
-                            CumulativeDraws.Get(i, j, ref dNextRandomNumber, ref adBetaDeltas);
+                            CumulativeDraws.Get(i, j, ref dR2, ref adBeta);
 
-                            dSumResponse += dNextRandomNumber;
+                            dSumR2 += dR2;
 
                             for (int k = 0; k < Provider.VariableCount; k++)
                             {
-                                adSumEstimates[k] += adBetaDeltas[k];
+                                adSumEstimates[k] += adBeta[k];
                             }
                         }
 
                         List<string> row = new List<string>();
-                        row.AddRange(new string[] { Provider.GetRespondentID(i), (dSumResponse / Provider.SavedDrawCount).ToString(locale) });
+                        row.AddRange(new string[] { Provider.GetRespondentID(i), (dSumR2 / Provider.SavedDrawCount).ToString(locale) });
                         row.AddRange(adSumEstimates.Select(e => (e / Provider.SavedDrawCount).ToString(locale)));
 
                         writerCSV.WriteLine(CSVFile.FormatLine(row, locale, true));
@@ -1701,9 +1697,9 @@ namespace BRASATEC.Analysis.HBReg
                 }
                 else
                 {
-                    double dResponse = 0;
+                    double dR2 = 0;
                     double[] adBeta = new double[Provider.VariableCount];
-                    double[] dStdDevs = new double[Provider.VariableCount];   // ignored
+                    double[] adSecondMoment = new double[Provider.VariableCount];   // ignored
 
                     for (int i = 0; i < Provider.RespondentCount; i++)
                     {
@@ -1712,10 +1708,10 @@ namespace BRASATEC.Analysis.HBReg
                             progress.SetStatusMessage(string.Format("Writing case ({0}/{1})...", i + 1, Provider.RespondentCount), (i + 1.0) / Provider.RespondentCount);
                         }
 
-                        CumulativeBetas.GetAverage(i, ref dResponse, ref adBeta, ref dStdDevs);
+                        CumulativeBetas.GetAverage(i, ref dR2, ref adBeta, ref adSecondMoment);
 
                         List<string> row = new List<string>();
-                        row.AddRange(new string[] { Provider.GetRespondentID(i), dResponse.ToString(locale) });
+                        row.AddRange(new string[] { Provider.GetRespondentID(i), dR2.ToString(locale) });
                         row.AddRange(adBeta.Select(b => b.ToString(locale)));
 
                         writerCSV.WriteLine(CSVFile.FormatLine(row, locale, true));
@@ -1733,12 +1729,12 @@ namespace BRASATEC.Analysis.HBReg
             using (StreamWriter writerSTD = new StreamWriter(strFile, false, Encoding.UTF8))
             {
                 // The headers
-                List<string> row1 = new List<string>();
+                List<string> header = new List<string>();
 
-                row1.Add("Case");
-                row1.AddRange(Provider.VariableLabels);
+                header.Add("Case");
+                header.AddRange(Provider.VariableLabels);
 
-                writerSTD.WriteLine(CSVFile.FormatLine(row1, locale, true));
+                writerSTD.WriteLine(CSVFile.FormatLine(header, locale, true));
 
                 double dR2 = 0;
                 double[] adMeanBeta = new double[Provider.VariableCount];
