@@ -101,7 +101,7 @@ namespace BRASATEC.Analysis.HBReg.Build
         }
 
         /// <summary>
-        /// Get the next respondent's build data as a double[][].
+        /// Get the next respondent's build data as a double[,].
         /// </summary>
         /// <param name="strRespID">Respondent ID.</param>
         /// <param name="aadBuild">Build data. Vertically concatenated respondent design matrix (X) and respondent dependant variable (Y).</param>
@@ -151,7 +151,7 @@ namespace BRASATEC.Analysis.HBReg.Build
         /// <returns>BuildRespondent object.</returns>
         public BuildRespondent GetNextRespondent(ref BuildRespondentResponse response)
         {
-            BRASATEC.Data.HBReg.Respondent respDataRow = new Data.HBReg.Respondent();
+            BRASATEC.Data.HBReg.Respondent respDataRow;
             // The end of the file is reported through response together with a null return, so
             // callers loop until they get null.
             if (!Data.ReadNextRespondent(out respDataRow)) { response = BuildRespondentResponse.NoneLeft; return null; }
@@ -183,16 +183,16 @@ namespace BRASATEC.Analysis.HBReg.Build
                         // A respondent missing from the demographics file is an error only when
                         // filters or covariates need its values; otherwise it is built without
                         // them.
-                        bool iParticipantIdError = false;
+                        bool bDemographicsNeeded = false;
                         if ((this.RespFilters != null) && (this.RespFilters.Enabled))
                         {
-                            iParticipantIdError = true;
+                            bDemographicsNeeded = true;
                         }
                         if ((this.AlphaMatrix != null) && (this.AlphaMatrix.Type == BRASATEC.Data.HB.AlphaMatrixType.Covariates))
                         {
-                            iParticipantIdError = true;
+                            bDemographicsNeeded = true;
                         }
-                        if (iParticipantIdError)
+                        if (bDemographicsNeeded)
                         {
                             throw new Exception(string.Format("A respondent ({0}) could not be found in the demographics file.", respDataRow.RespondentID));
                         }
@@ -208,7 +208,7 @@ namespace BRASATEC.Analysis.HBReg.Build
                     // file, so excluded tasks leave no gaps in X.
                     if ((this.TaskList == null) || (this.TaskList.GetIncludeTask(i)))
                     {
-                        BRASATEC.Data.HBReg.Respondent.Task resp = respDataRow.Tasks[i];
+                        BRASATEC.Data.HBReg.Respondent.Task oTask = respDataRow.Tasks[i];
                         List<double> row = new List<double>();
                         // The constant column comes first; the label, group and constraint lists
                         // all rely on this same column order.
@@ -231,12 +231,11 @@ namespace BRASATEC.Analysis.HBReg.Build
                                         // Both double.Epsilon (missing) and 0 produce an all-zero
                                         // block, the size of the reference-coded part-worth
                                         // (categories minus one).
-                                        if ((resp.Variables[iVariableSpec] != double.Epsilon) && (resp.Variables[iVariableSpec] != (double)0))
+                                        if ((oTask.Variables[iVariableSpec] != double.Epsilon) && (oTask.Variables[iVariableSpec] != 0))
                                         {
                                             // Stored categories are 1-based, and the coder takes a
                                             // 0-based index.
-                                            int[] iPartWorthRow = IndependentVariableCoder.PartWorth(this.VariableInfo, iVariableSpec, Convert.ToInt32(resp.Variables[iVariableSpec]) - 1);
-                                            row.AddRange(iPartWorthRow.Select(n => (double)n));
+                                            row.AddRange(IndependentVariableCoder.PartWorth(this.VariableInfo, iVariableSpec, Convert.ToInt32(oTask.Variables[iVariableSpec]) - 1).Select(n => (double)n));
                                         }
                                         else
                                         {
@@ -247,10 +246,9 @@ namespace BRASATEC.Analysis.HBReg.Build
                                     case AttributeCodingMethod.Linear:
                                         // For linear coding only double.Epsilon counts as missing;
                                         // a stored 0 is passed on as category index -1.
-                                        if (resp.Variables[iVariableSpec] != double.Epsilon)
+                                        if (oTask.Variables[iVariableSpec] != double.Epsilon)
                                         {
-                                            double dLin = IndependentVariableCoder.Linear(this.VariableInfo, iVariableSpec, Convert.ToInt32(resp.Variables[iVariableSpec]) - 1);
-                                            row.Add(dLin);
+                                            row.Add(IndependentVariableCoder.Linear(this.VariableInfo, iVariableSpec, Convert.ToInt32(oTask.Variables[iVariableSpec]) - 1));
                                         }
                                         else
                                         {
@@ -258,10 +256,9 @@ namespace BRASATEC.Analysis.HBReg.Build
                                         }
                                         break;
                                     case AttributeCodingMethod.LogLinear:
-                                        if (resp.Variables[iVariableSpec] != double.Epsilon)
+                                        if (oTask.Variables[iVariableSpec] != double.Epsilon)
                                         {
-                                            double dLog = IndependentVariableCoder.LogLinear(this.VariableInfo, iVariableSpec, Convert.ToInt32(resp.Variables[iVariableSpec]) - 1);
-                                            row.Add(dLog);
+                                            row.Add(IndependentVariableCoder.LogLinear(this.VariableInfo, iVariableSpec, Convert.ToInt32(oTask.Variables[iVariableSpec]) - 1));
                                         }
                                         else
                                         {
@@ -269,9 +266,9 @@ namespace BRASATEC.Analysis.HBReg.Build
                                         }
                                         break;
                                     case AttributeCodingMethod.Covariate:
-                                        if (resp.Variables[iVariableSpec] != double.Epsilon)
+                                        if (oTask.Variables[iVariableSpec] != double.Epsilon)
                                         {
-                                            row.Add(resp.Variables[iVariableSpec]);
+                                            row.Add(oTask.Variables[iVariableSpec]);
                                         }
                                         else
                                         {
@@ -287,9 +284,9 @@ namespace BRASATEC.Analysis.HBReg.Build
                         dRows.Add(row.ToArray());
                         // The dependent variable may not be missing for any included task, because
                         // that would leave Y out of step with X.
-                        if (resp.Variables[iDependentVariable] == double.Epsilon)
+                        if (oTask.Variables[iDependentVariable] == double.Epsilon)
                         { throw new Exception("A dependent variable value in the data file is missing and there is no applicable conditional dependency on another variable."); }
-                        dDepRows.Add(resp.Variables[iDependentVariable]);
+                        dDepRows.Add(oTask.Variables[iDependentVariable]);
                     }
                 }
                 // With no included tasks, X and Y stay null instead of becoming empty arrays.
@@ -316,8 +313,7 @@ namespace BRASATEC.Analysis.HBReg.Build
         public static string[] CreateVariableLabelList(BRASATEC.Data.HBReg.IVariableInfo varinfo, IBuildModelInfoProvider model)
         {
             List<string> alVariables = new List<string>();
-            UniqueLabelManager kLabels = new UniqueLabelManager();
-            double d = model.DependentVariable;
+            UniqueLabelManager oLabels = new UniqueLabelManager();
             if (model.IncludeConstant)
             {
                 alVariables.Add("Constant");
@@ -338,15 +334,15 @@ namespace BRASATEC.Analysis.HBReg.Build
                             {
                                 // Labels start at category 2 because part-worth coding leaves out
                                 // the first category as the reference.
-                                alVariables.Add(kLabels.Uniqueify(string.Format("{0}_{1} [{2}]", varinfo.GetVariableLabel(iVariableSpec), n + 2, eCodingMethod.ToDescription()), true));
+                                alVariables.Add(oLabels.Uniqueify(string.Format("{0}_{1} [{2}]", varinfo.GetVariableLabel(iVariableSpec), n + 2, eCodingMethod.ToDescription()), true));
                             }
                             break;
                         case AttributeCodingMethod.Linear:
                         case AttributeCodingMethod.LogLinear:
-                            alVariables.Add(kLabels.Uniqueify(string.Format("{0} [{1}]", varinfo.GetVariableLabel(iVariableSpec), eCodingMethod.ToDescription()), true));
+                            alVariables.Add(oLabels.Uniqueify(string.Format("{0} [{1}]", varinfo.GetVariableLabel(iVariableSpec), eCodingMethod.ToDescription()), true));
                             break;
                         case AttributeCodingMethod.Covariate:
-                            alVariables.Add(kLabels.Uniqueify(string.Format("{0} [{1}]", varinfo.GetVariableLabel(iVariableSpec), eCodingMethod.ToDescription()), true));
+                            alVariables.Add(oLabels.Uniqueify(string.Format("{0} [{1}]", varinfo.GetVariableLabel(iVariableSpec), eCodingMethod.ToDescription()), true));
                             break;
                         default:
                             throw new Exception("Invalid coding");
@@ -368,7 +364,6 @@ namespace BRASATEC.Analysis.HBReg.Build
             // columns, other codings take one and metric takes none. The running sums give each
             // group's first column.
             List<int> arGrouping = new List<int>();
-            double d = model.DependentVariable;
             if (model.IncludeConstant)
             {
                 arGrouping.Add(1);
@@ -553,11 +548,10 @@ namespace BRASATEC.Analysis.HBReg.Build
         /// </summary>
         public static double[] Code(double[] adTask, BRASATEC.Data.HBReg.IVariableInfo varinfo, IBuildModelInfoProvider model)
         {
-            double d = model.DependentVariable;
-            List<double> responseEntry = new List<double>();
+            List<double> row = new List<double>();
             if (model.IncludeConstant)
             {
-                responseEntry.Add(1);
+                row.Add(1);
             }
             for (int varIdx = 0; varIdx < model.VariableSpecCount; varIdx++)
             {
@@ -570,26 +564,23 @@ namespace BRASATEC.Analysis.HBReg.Build
                     {
                         case AttributeCodingMethod.Metric: break;
                         case AttributeCodingMethod.PartWorth:
-                            double[] row = IndependentVariableCoder.PartWorth(varinfo, iVariableSpec, adTask[iVariableSpec] == double.Epsilon ? double.Epsilon : adTask[iVariableSpec] - 1);
-                            responseEntry.AddRange(row);
+                            row.AddRange(IndependentVariableCoder.PartWorth(varinfo, iVariableSpec, adTask[iVariableSpec] == double.Epsilon ? double.Epsilon : adTask[iVariableSpec] - 1));
                             break;
                         case AttributeCodingMethod.Linear:
-                            double lin = IndependentVariableCoder.Linear(varinfo, iVariableSpec, adTask[iVariableSpec] == double.Epsilon ? double.Epsilon : adTask[iVariableSpec] - 1);
-                            responseEntry.Add(lin);
+                            row.Add(IndependentVariableCoder.Linear(varinfo, iVariableSpec, adTask[iVariableSpec] == double.Epsilon ? double.Epsilon : adTask[iVariableSpec] - 1));
                             break;
                         case AttributeCodingMethod.LogLinear:
-                            double loglin = IndependentVariableCoder.LogLinear(varinfo, iVariableSpec, adTask[iVariableSpec] == double.Epsilon ? double.Epsilon : adTask[iVariableSpec] - 1);
-                            responseEntry.Add(loglin);
+                            row.Add(IndependentVariableCoder.LogLinear(varinfo, iVariableSpec, adTask[iVariableSpec] == double.Epsilon ? double.Epsilon : adTask[iVariableSpec] - 1));
                             break;
                         case AttributeCodingMethod.Covariate:
-                            responseEntry.Add(adTask[iVariableSpec]);
+                            row.Add(adTask[iVariableSpec]);
                             break;
                         default:
                             throw new Exception("Invalid coding");
                     }
                 }
             }
-            return responseEntry.ToArray();
+            return row.ToArray();
         }
 
         public void Dispose()

@@ -12,8 +12,8 @@ namespace BRASATEC.Analysis.HBReg.Build
 {
     public static class BuildExport
     {
-        public static void Export(string strFile, BRASATEC.Data.HBReg.IData IData, BRASATEC.Data.IDemographicData IDemographics,
-            BRASATEC.Data.HBReg.ITaskListInfo ITaskListInfo, BRASATEC.Data.IRespondentFilterInfo IRespFilters,
+        public static void Export(string strFile, BRASATEC.Data.HBReg.IData data, BRASATEC.Data.IDemographicData demographics,
+            BRASATEC.Data.HBReg.ITaskListInfo tasklist, BRASATEC.Data.IRespondentFilterInfo respfilters,
             BRASATEC.Data.HBReg.IVariableInfo varinfo, IBuildModelInfoProvider model, ILicense license, IApplicationSettings appsettings,
             IProgressMeter progress)
         {
@@ -29,13 +29,12 @@ namespace BRASATEC.Analysis.HBReg.Build
                 oWriter.WriteLine(CSVFile.FormatLine(arLine, appsettings.CurrentCulture, true));
 
                 // No alpha matrix is passed, so covariates are never coded into the export.
-                using (Build oBuild = Build.Open(IData, IDemographics,
-                    ITaskListInfo, IRespFilters, null, varinfo, model, progress))
+                using (Build oBuild = Build.Open(data, demographics,
+                    tasklist, respfilters, null, varinfo, model, progress))
                 {
                     BuildRespondent oResp = oBuild.GetNextRespondent();
                     int iRespCounter = 0;
                     int iMaxRespondents = license.GetLimit("MaxRespondents");
-                    List<string> RespsWithCovariates = new List<string>();
                     while (oResp != null)
                     {
                         if (oResp.X != null)

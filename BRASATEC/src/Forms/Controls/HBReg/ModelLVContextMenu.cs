@@ -13,5 +13,5 @@ namespace BRASATEC.Forms.Controls.HBReg
     /// Raised when the selection in a model list changes. The argument is the selected variable
     /// number.
     /// </summary>
-    public delegate void ModelListViewSelectionHandler(int var);
+    public delegate void ModelListViewSelectionHandler(int iVariable);
 }
