@@ -21,7 +21,7 @@ namespace BRASATEC.Analysis.HBReg.Project
         /// placeholder category labels and values of 0.0; any other extension throws.
         /// </summary>
         public static HBRegProjectParams_v1_0_0 Import(string strDataFile,
-            IStatus IStatus, IInterfaceRequest IRequest, IApplicationSettings ISettings)
+            IStatus IStatus, IInterfaceRequest IRequest, IApplicationSettings IAppSettings)
         {
             HBRegProjectParams_v1_0_0 csvSettings = new HBRegProjectParams_v1_0_0();
 
@@ -38,13 +38,13 @@ namespace BRASATEC.Analysis.HBReg.Project
                 {
                     csvSettings.HBRegData.SetDataFile(strDataFile);
 
-                    int[] aiChoiceList = null;
+                    int[] aiCategories = null;
                     VariableType[] aeTypeList = null;
                     String[] astrNames = null;
 
-                    DataFile.BuildVariableTable(csvSettings.HBRegData.DataFile, ISettings.CurrentCulture, ref aiChoiceList, ref aeTypeList, ref astrNames);
+                    DataFile.BuildVariableTable(csvSettings.HBRegData.DataFile, IAppSettings.CurrentCulture, ref aiCategories, ref aeTypeList, ref astrNames);
 
-                    for (int nField = 0; nField < aiChoiceList.Length; nField++)
+                    for (int nField = 0; nField < aiCategories.Length; nField++)
                     {
                         string strLabel = string.Format("Variable {0}", nField + 1);
 
@@ -57,7 +57,7 @@ namespace BRASATEC.Analysis.HBReg.Project
 
                         Variable variable = new Variable(strLabel, aeTypeList[nField]);
 
-                        for (int nCategory = 0; nCategory < aiChoiceList[nField]; nCategory++)
+                        for (int nCategory = 0; nCategory < aiCategories[nField]; nCategory++)
                         {
                             variable.AddCategory(new VariableCategory
                             {
@@ -69,7 +69,7 @@ namespace BRASATEC.Analysis.HBReg.Project
                         csvSettings.VariableTable.AddVariable(variable);
                     }
 
-                    csvSettings.HBRegData.TaskInfoList = DataFile.BuildTaskList(csvSettings.HBRegData.DataFile, ISettings.CurrentCulture).ToArray();
+                    csvSettings.HBRegData.TaskInfoList = DataFile.BuildTaskList(csvSettings.HBRegData.DataFile, IAppSettings.CurrentCulture).ToArray();
                 }
                 else
                 {

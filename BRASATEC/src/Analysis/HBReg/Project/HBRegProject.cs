@@ -34,8 +34,8 @@ namespace BRASATEC.Analysis.HBReg.Project
                 {
                     // Loaded with copy incase load fails.
                     Parameters = new HBRegProjectParams_v1_0_0();
-                    // Values are read into a separate instance first, so Parameters is replaced
-                    // only after ReadFromFile succeeds.
+                    // Values are read into a separate instance and copied in, so a failed read
+                    // leaves Parameters empty.
                     Parameters.CopyValues(XmlSerializer<HBRegProjectParams_v1_0_0>.ReadFromFile(this.strProjectFile, "HBRegProject"));
                     // Stored paths are relative to the project file. An empty demographics path is
                     // left empty rather than resolved against the project folder.
@@ -188,14 +188,12 @@ namespace BRASATEC.Analysis.HBReg.Project
 
         public void SetDirty()
         {
-            const bool isDirty = true;
-
             // Changes raised while the UI is initializing are ignored, so filling the controls
             // does not mark the project as changed.
             if( !InitializingUI )
             {
                 // The flag only ever moves to true here. ClearDirty is the only way back to false.
-                bIsDirty = bIsDirty || isDirty;
+                bIsDirty = true;
 
                 if( DirtyChanged != null )
                 {
@@ -388,16 +386,16 @@ namespace BRASATEC.Analysis.HBReg.Project
 
                     if(labels.Length > 0)
                     {
-                        CovariateVariableInfo[] ccvariables = new CovariateVariableInfo[labels.Length];
+                        CovariateVariableInfo[] covariates = new CovariateVariableInfo[labels.Length];
 
                         for( int i = 0; i < labels.Length; i++ )
                         {
-                            ccvariables[i] = new CovariateVariableInfo();
+                            covariates[i] = new CovariateVariableInfo();
 
-                            ccvariables[i].Label = labels[i];
+                            covariates[i].Label = labels[i];
                             // Every covariate starts excluded, so the user has to opt in to each
                             // one.
-                            ccvariables[i].Include = false;
+                            covariates[i].Include = false;
                             // A negative category count marks a continuous variable. For example,
                             // the values {3, -1} give one categorical variable with 3 categories
                             // and one continuous variable. NumCategories is left at its default
@@ -405,16 +403,16 @@ namespace BRASATEC.Analysis.HBReg.Project
                             if( categories[i] < 0 )
                             {
                                 // the number of categories is -1 for a continuous variable
-                                ccvariables[i].Type = CovariateType.Continuous;
+                                covariates[i].Type = CovariateType.Continuous;
                             }
                             else
                             {
-                                ccvariables[i].Type = CovariateType.Categorical;
-                                ccvariables[i].NumCategories = categories[i];
+                                covariates[i].Type = CovariateType.Categorical;
+                                covariates[i].NumCategories = categories[i];
                             }
                         }
 
-                        return ccvariables;
+                        return covariates;
                     }
                 }
                 // Null, not an empty sequence, is returned when there is no demographic data.

@@ -14,7 +14,7 @@ namespace BRASATEC.Analysis.HBReg.Project
         /// <summary>
         /// True if the UI should load with data from the project.
         /// </summary>
-        /// <remarks>The project itself doesn't check this value. It's just a convenient place to store a state that several parts of the interface can share.</remarks>
+        /// <remarks>While it is true, the project's SetDirty does nothing. It's also a convenient place to store a state that several parts of the interface can share.</remarks>
         bool InitializingUI { get; set; }
 
         /// <summary>

@@ -11,7 +11,7 @@ namespace BRASATEC.Analysis.HBReg.Project
     public interface IModel : IConstraintDataProvider, IBuildModelInfoProvider
     {
         /// <summary>
-        /// Gets or sets the Solo variable to use.
+        /// Gets or sets the dependent variable to use.
         /// </summary>
         int DependentVariable { get; set; }
 

@@ -18,7 +18,7 @@ namespace BRASATEC.Analysis.HBReg.Project
         /// </returns>
         bool IsModelValid(int iVariable, IVariableInfo varinfo, ref string[] astrErrors);
         /// <summary>
-        /// Gets the model object represenging the give dependent variable. 
+        /// Gets the model object representing the given dependent variable. 
         /// If the model doesn't exist, yet, it will be created. Use the ReadOnly property if you don't want an 
         /// empty projects created.
         /// </summary>

@@ -285,7 +285,7 @@ namespace BRASATEC.Analysis.HBReg.Project
             return XmlSerializer<Model>.WriteToString(this, "");
         }
 
-        // By unique ID tag, should be depreciated.
+        // By unique ID tag, should be deprecated.
         public void GetVariableSpec(string id, ref int iIndependentVariable, ref AttributeCodingMethod enumCoding)
         {
             // Where several specs share an ID, the first in list order is used.
@@ -328,9 +328,7 @@ namespace BRASATEC.Analysis.HBReg.Project
         /// </summary>
         public void SetDirty()
         {
-            bool b = false;
-            b |= true;
-            bIsDirty |= b;
+            bIsDirty = true;
             if (DirtyChanged != null)
                 DirtyChanged(this, (bIsDirty ? DirtyEventArgs.Dirty : DirtyEventArgs.NotDirty));
         }
@@ -454,7 +452,7 @@ namespace BRASATEC.Analysis.HBReg.Project
             }
             sb.AppendLine("<p class=\"subtitle\">");
             sb.AppendLine("Number of iterations before using results: {0}<br>", Settings.BurnInIterations);
-            sb.AppendLine("Number of draws to be used for each respondent: {0}<br>", Settings.SavedDrawDount);
+            sb.AppendLine("Number of draws to be used for each respondent: {0}<br>", Settings.SavedDrawCount);
             sb.AppendLine("Skip factor for saving random draws: {0}<br>", Settings.SkipDraws);
             sb.AppendLine("Skip factor for printing in log file: {0}<br>", Settings.SkipLog);
             sb.AppendLine("</p>");
@@ -497,7 +495,7 @@ namespace BRASATEC.Analysis.HBReg.Project
         /// </summary>
         public IEnumerable<ErrorQueryInfo> QueryErrors(object obj = null)
         {
-            ErrorQueryList l = new ErrorQueryList();
+            ErrorQueryList lstErrors = new ErrorQueryList();
 
             if (this.VariableSpecCount > 0)
             {
@@ -509,18 +507,18 @@ namespace BRASATEC.Analysis.HBReg.Project
                 {
                     // A model holding only one empty placeholder row does not get this message.
                     if (VariableSpecCount != 1 || GetVariableSpecVariable(0) != -1)
-                        l.Add(String.Format("The model for '{0}' does not have an independent variable chosen.", varinfo.GetVariableLabel(DependentVariable)));
+                        lstErrors.Add(String.Format("The model for '{0}' does not have an independent variable chosen.", varinfo.GetVariableLabel(DependentVariable)));
                 }
                 bool bVariableSpecIgnoredOnly = true;
                 // Reports an error only when every spec is coded IgnoredAttribute.
                 for (int i = 0; i < this.VariableSpecCount && bVariableSpecIgnoredOnly; bVariableSpecIgnoredOnly &= (this.GetVariableSpecCoding(i) == AttributeCodingMethod.IgnoredAttribute), ++i) ;
                 if (bVariableSpecIgnoredOnly)
                 {
-                    l.Add(String.Format("The model for '{0}' has all independent variables set to excluded.", varinfo.GetVariableLabel(DependentVariable)));
+                    lstErrors.Add(String.Format("The model for '{0}' has all independent variables set to excluded.", varinfo.GetVariableLabel(DependentVariable)));
                 }
 
                 // HB Settings errors
-                l.AddRange(oSettings.QueryErrors(varinfo.GetVariableLabel(this.DependentVariable)));
+                lstErrors.AddRange(oSettings.QueryErrors(varinfo.GetVariableLabel(this.DependentVariable)));
                 if (oSettings.UsePriorCovarianceMatrix)
                 {
                     // The prior covariance must be square, with one row for each label built from
@@ -529,7 +527,7 @@ namespace BRASATEC.Analysis.HBReg.Project
                     double[,] priorCovariance = oSettings.PriorCovarianceMatrixInfo.GetPriorCovarianceMatrix();
                     if (priorCovariance == null || priorCovariance.RowCount() != iCount)
                     {
-                        l.Add(String.Format("The prior covariance matrix requires {0} rows and columns, but currently has {1}.",
+                        lstErrors.Add(String.Format("The prior covariance matrix requires {0} rows and columns, but currently has {1}.",
                             iCount, (priorCovariance == null) ? 0 : priorCovariance.RowCount()));
                     }
                 }
@@ -541,19 +539,19 @@ namespace BRASATEC.Analysis.HBReg.Project
                     double[] priorAlphaMeans = oSettings.AlphaMatrixInfo.CustomPriorAlphaMeans;
                     if (priorAlphaMeans == null || priorAlphaMeans.Length != iCount)
                     {
-                        l.Add(String.Format("The prior alpha means vector requires have {0} values, but currently has {1}.",
+                        lstErrors.Add(String.Format("The prior alpha means vector requires have {0} values, but currently has {1}.",
                             iCount, (priorAlphaMeans == null) ? 0 : priorAlphaMeans.Length));
                     }
                     double[,] priorAlphaMatrix = oSettings.AlphaMatrixInfo.CustomPriorAlphaVariances;
                     if (priorAlphaMatrix == null || priorAlphaMatrix.RowCount() != iCount)
                     {
-                        l.Add(String.Format("The prior alpha variances matrix requires {0} rows and columns, but currently has {1}.",
+                        lstErrors.Add(String.Format("The prior alpha variances matrix requires {0} rows and columns, but currently has {1}.",
                             iCount, (priorAlphaMatrix == null) ? 0 : priorAlphaMatrix.RowCount()));
                     }
                 }
             }
 
-            return l;
+            return lstErrors;
         }
 
         #endregion

@@ -50,9 +50,9 @@ namespace BRASATEC.Analysis.HBReg.Project
                 return false;
             }
 
-            ErrorQueryList l = new ErrorQueryList(dicModels[iVariable].QueryErrors(varinfo));
-            astrErrors = l.Select(e => e.Text).ToArray();
-            return l.Count == 0;
+            ErrorQueryList lstErrors = new ErrorQueryList(dicModels[iVariable].QueryErrors(varinfo));
+            astrErrors = lstErrors.Select(e => e.Text).ToArray();
+            return lstErrors.Count == 0;
         }
 
         /// <summary>
@@ -107,9 +107,7 @@ namespace BRASATEC.Analysis.HBReg.Project
         public bool IsDirty { get { return bIsDirty; } }
         public void SetDirty()
         {
-            bool b = false;
-            b |= true;
-            bIsDirty |= b;
+            bIsDirty = true;
             if (DirtyChanged != null)
                 DirtyChanged(this, (bIsDirty ? DirtyEventArgs.Dirty : DirtyEventArgs.NotDirty));
         }
@@ -127,7 +125,7 @@ namespace BRASATEC.Analysis.HBReg.Project
         public IEnumerable<ErrorQueryInfo> QueryErrors(object obj = null)
         {
             IVariableInfo varinfo = obj as IVariableInfo;
-            ErrorQueryList l = new ErrorQueryList();
+            ErrorQueryList lstErrors = new ErrorQueryList();
 
             foreach (int iVariable in dicModels.Keys)
             {
@@ -136,14 +134,14 @@ namespace BRASATEC.Analysis.HBReg.Project
                 if (dicModels[iVariable].VariableSpecCount == 0 ||
                     (dicModels[iVariable].VariableSpecCount == 1 && dicModels[iVariable].GetVariableSpecVariable(0) == -1))
                 {
-                    l.Add(String.Format("The model for '{0}' does not have an independent variable chosen.", varinfo.GetVariableLabel(iVariable)));
+                    lstErrors.Add(String.Format("The model for '{0}' does not have an independent variable chosen.", varinfo.GetVariableLabel(iVariable)));
                     continue;
                 }
 
-                l.AddRange(dicModels[iVariable].QueryErrors(varinfo));
+                lstErrors.AddRange(dicModels[iVariable].QueryErrors(varinfo));
             }
 
-            return l;
+            return lstErrors;
         }
         
         #endregion

@@ -68,9 +68,7 @@ namespace BRASATEC.Analysis.HBReg.Project
                         throw new Exception("There was an error attempting to read the header row.");
                     }
 
-                    bool bStop = false;
-
-                    for (int index = 0; !bStop; index++)
+                    while (true)
                     {
                         string[] strFields = file.ReadLine();
 
