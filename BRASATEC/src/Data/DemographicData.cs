@@ -116,12 +116,12 @@ namespace BRASATEC.Data
 
         public IEnumerable<ErrorQueryInfo> QueryErrors(object obj = null)
         {
-            ErrorQueryList l = new ErrorQueryList();
+            ErrorQueryList lstErrors = new ErrorQueryList();
             if (IsDemographicDataAvailable && !File.Exists(DemographicsFile))
             {
-                l.Add("The demographics file '{0}' could not be found.", DemographicsFile);
+                lstErrors.Add("The demographics file '{0}' could not be found.", DemographicsFile);
             }
-            return l;
+            return lstErrors;
         }
 
         #endregion

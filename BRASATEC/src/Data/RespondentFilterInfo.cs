@@ -67,22 +67,22 @@ namespace BRASATEC.Data
 
         public IEnumerable<ErrorQueryInfo> QueryErrors(object obj = null)
         {
-            ErrorQueryList l = new ErrorQueryList();
+            ErrorQueryList lstErrors = new ErrorQueryList();
             if (Enabled)
             {
                 foreach (RespondentFilter f in Filters)
                 {
                     if (f.Variable < 1)
                     {
-                        l.Add("A respondent filter does not name a demographic variable.");
+                        lstErrors.Add("A respondent filter does not name a demographic variable.");
                     }
                     else if (f.Values == null || f.Values.Length == 0)
                     {
-                        l.Add("The respondent filter on demographic variable {0} does not name any values.", f.Variable);
+                        lstErrors.Add("The respondent filter on demographic variable {0} does not name any values.", f.Variable);
                     }
                 }
             }
-            return l;
+            return lstErrors;
         }
 
         #endregion

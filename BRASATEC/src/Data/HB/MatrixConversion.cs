@@ -8,21 +8,21 @@ namespace BRASATEC.Data.HB
         /// <summary>
         /// Null stays null; the first row gives the column count.
         /// </summary>
-        public static double[,] ToRectangular(double[][] adMatrix)
+        public static double[,] ToRectangular(double[][] aadMatrix)
         {
-            if (adMatrix == null)
+            if (aadMatrix == null)
             {
                 return null;
             }
-            double[,] adResult = new double[adMatrix.Length, adMatrix.Length == 0 ? 0 : adMatrix[0].Length];
-            for (int i = 0; i < adMatrix.Length; i++)
+            double[,] aadResult = new double[aadMatrix.Length, aadMatrix.Length == 0 ? 0 : aadMatrix[0].Length];
+            for (int i = 0; i < aadMatrix.Length; i++)
             {
-                for (int j = 0; j < adMatrix[i].Length; j++)
+                for (int j = 0; j < aadMatrix[i].Length; j++)
                 {
-                    adResult[i, j] = adMatrix[i][j];
+                    aadResult[i, j] = aadMatrix[i][j];
                 }
             }
-            return adResult;
+            return aadResult;
         }
     }
 }

@@ -145,20 +145,20 @@ namespace BRASATEC.Data.HBReg
 
         public IEnumerable<ErrorQueryInfo> QueryErrors(object obj = null)
         {
-            ErrorQueryList l = new ErrorQueryList();
+            ErrorQueryList lstErrors = new ErrorQueryList();
             if (string.IsNullOrEmpty(DataFile))
             {
-                l.Add("No data file has been set.");
+                lstErrors.Add("No data file has been set.");
             }
             else if (!File.Exists(DataFile))
             {
-                l.Add("The data file '{0}' could not be found.", DataFile);
+                lstErrors.Add("The data file '{0}' could not be found.", DataFile);
             }
             if (!TaskInfoList.Any(t => t.Include))
             {
-                l.Add("No tasks are included.");
+                lstErrors.Add("No tasks are included.");
             }
-            return l;
+            return lstErrors;
         }
 
         #endregion

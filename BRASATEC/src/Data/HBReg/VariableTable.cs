@@ -60,12 +60,12 @@ namespace BRASATEC.Data.HBReg
 
         public IEnumerable<ErrorQueryInfo> QueryErrors(object obj = null)
         {
-            ErrorQueryList l = new ErrorQueryList();
+            ErrorQueryList lstErrors = new ErrorQueryList();
             if (Variables.Count == 0)
             {
-                l.Add("The variable table has no variables.");
+                lstErrors.Add("The variable table has no variables.");
             }
-            return l;
+            return lstErrors;
         }
 
         #endregion
